@@ -35,6 +35,7 @@ namespace RegWrapper.Tests
             key.SetValue("FirstUse", DateTime.Today.AddDays(-30).Ticks.ToString());
             key.Close();
             Assert.True(new Wrapper().IsExpired());
+            Registry.CurrentUser.DeleteSubKeyTree(TrialKey, false);
         }
 
         [Fact]
