@@ -150,10 +150,7 @@ namespace RegWrapper
         /// </summary>
         public long Confirm(long key)
         {
-            long k;
-
-            k = key ^ 3141592653;
-            return k;
+            return key ^ 3141592653;
         }
         public bool IsExpired()
         {
